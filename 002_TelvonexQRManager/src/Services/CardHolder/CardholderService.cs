@@ -4,7 +4,6 @@ using Telvonex.QRManager.Tasks.Handler;
 using Genetec.Sdk;
 using Genetec.Sdk.Entities;
 using Genetec.Sdk.Entities.Utilities;
-using Genetec.Sdk.Tasks.Contracts;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -160,5 +159,15 @@ namespace Telvonex.QRManager.Services.CardHolder
         }
         #endregion
 
+        /// <summary>
+        /// Activates the cardholder with the visitor's Guid.
+        /// </summary>
+        public void ActivateUser(VisitorCardholderData visitorCardholderData)
+        {
+            if (sdkEngine.GetEntity(visitorCardholderData.Guid) is Genetec.Sdk.Entities.Cardholder cardholder)
+            {
+                cardholder.AccessStatus.State = CardholderState.Active;
+            }
+        }
     }
 }
