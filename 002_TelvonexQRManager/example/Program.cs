@@ -25,6 +25,7 @@ namespace Telvonex.QRManager.Example
             }
 
             var engine = new Engine();
+            engine.LoggedUser.IsAdministrator = true;
             var visitor = (Cardholder)engine.CreateEntity(args[0] + " " + args[1], EntityType.Cardholder);
             visitor.FirstName = args[0];
             visitor.LastName = args[1];

@@ -160,13 +160,16 @@ namespace Telvonex.QRManager.Services.CardHolder
         #endregion
 
         /// <summary>
-        /// Activates the cardholder with the visitor's Guid.
+        /// Activates the cardholder with the visitor's Guid until the configured number of days
+        /// after now.
         /// </summary>
         public void ActivateUser(VisitorCardholderData visitorCardholderData)
         {
             if (sdkEngine.GetEntity(visitorCardholderData.Guid) is Genetec.Sdk.Entities.Cardholder cardholder)
             {
                 cardholder.AccessStatus.State = CardholderState.Active;
+                cardholder.AccessStatus.ExpirationType = Genetec.Sdk.Entities.AccessControl.ExpirationType.ExpiresOnAbsoluteDate;
+                cardholder.AccessStatus.ExpirationDate = DateTime.Now.AddDays(TelvonexOptionsExtension.GetExpirationTimeAfterActivation());
             }
         }
     }
