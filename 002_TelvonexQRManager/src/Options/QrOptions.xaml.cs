@@ -53,7 +53,7 @@ namespace Telvonex.QRManager.Options
 
     /// <summary>
     /// Static copy the static getters return; it holds defaults only after Load has run, and Save
-    /// refreshes it only when the file already exists.
+    /// refreshes it each time it writes the file.
     /// </summary>
     private static OptionsValues options = new OptionsValues();
 
@@ -239,20 +239,19 @@ namespace Telvonex.QRManager.Options
       var store = GetStore();
       if (store != null)
       {
+        // Refresh the static copy before either branch writes, so each save takes effect at once.
+        options.EmailSubject = MailSubject;
+        options.EmailText = MailForm;
+        options.CCMail = CCMail;
+        options.BCCMail = BCCMail;
+        options.SendMailAfterClose = SendMailAfterClose;
+        options.ExpirationTimeAfterDays = ExpirationAfterDays;
         if (store.FileExists(Filename))
         {
           // FileMode.Open overwrites from the start without truncating, so a shorter write leaves
           // old bytes after the last field; the reader stops at the sixth field and ignores them.
           using (var writer = new System.IO.BinaryWriter(new System.IO.IsolatedStorage.IsolatedStorageFileStream(Filename, System.IO.FileMode.Open, store)))
           {
-            // The static copy is refreshed only in this branch, so after the file is first created
-            // it keeps its old values until the next Load.
-            options.EmailSubject = MailSubject;
-            options.EmailText = MailForm;
-            options.CCMail = CCMail;
-            options.BCCMail = BCCMail;
-            options.SendMailAfterClose = SendMailAfterClose;
-            options.ExpirationTimeAfterDays = ExpirationAfterDays;
             writer.Write(MailSubject);
             writer.Write(MailForm);
             writer.Write(CCMail);
