@@ -159,26 +159,26 @@ namespace Telvonex.LoggerRegistryConfig
 
             if (!string.IsNullOrEmpty(appKey))
             {
-                RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Telvonex Communications\" + appKey);
+                using RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Telvonex Communications\" + appKey);
                 if (key != null)
                     settings = new LogSettings((string)key.GetValue("logPath"),
-                        (int)key.GetValue("FileSizeKB"),
-                        (int)key.GetValue("NbrFiles"),
-                        (int)key.GetValue("DBGFile"),
-                        (int)key.GetValue("DBGView"),
+                        (int)key.GetValue("FileSizeKB", 10000),
+                        (int)key.GetValue("NbrFiles", 10),
+                        (int)key.GetValue("DBGFile", 0),
+                        (int)key.GetValue("DBGView", 0),
                         ((int)key.GetValue("ExclusiveFileLock", 0)) == 1 ? true : false);
             }
         }
 
         private void SaveSettings()
         {
-            RegistryKey key = CreateAppKey(RegistryView.Registry32);
-            WriteSettings(key, settings);
+            using (RegistryKey key = CreateAppKey(RegistryView.Registry32))
+                WriteSettings(key, settings);
 
             if (Environment.Is64BitOperatingSystem)
             {
-                key = CreateAppKey(RegistryView.Registry64);
-                WriteSettings(key, settings);
+                using (RegistryKey key = CreateAppKey(RegistryView.Registry64))
+                    WriteSettings(key, settings);
             }
         }
 
@@ -194,7 +194,8 @@ namespace Telvonex.LoggerRegistryConfig
 
         private RegistryKey CreateAppKey(RegistryView registryView)
         {
-            return RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView).CreateSubKey(@"SOFTWARE\Telvonex Communications\" + appKey);
+            using (RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView))
+                return baseKey.CreateSubKey(@"SOFTWARE\Telvonex Communications\" + appKey);
         }
 
         private static Level ConvertLogLevelThreshold(int level)

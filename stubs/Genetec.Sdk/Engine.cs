@@ -126,16 +126,26 @@ namespace Genetec.Sdk
     }
 
     /// <summary>
-    /// The in-memory engine applies each change at once, so a transaction has nothing to hold.
+    /// The in-memory engine applies each change at once, so a transaction only records whether it
+    /// is still open; a rollback closes it without undoing changes.
     /// </summary>
     public class TransactionManager
     {
+        public bool IsTransactionActive { get; private set; }
+
         public void CreateTransaction()
         {
+            IsTransactionActive = true;
         }
 
         public void CommitTransaction()
         {
+            IsTransactionActive = false;
+        }
+
+        public void RollbackTransaction()
+        {
+            IsTransactionActive = false;
         }
     }
 

@@ -69,6 +69,20 @@ namespace Telvonex.Tests
         }
 
         [Fact]
+        public void AddCredentialToEntityLeavesNoTransactionOpenWhenItCannotLink()
+        {
+            var service = new CSNCredentialService(engine);
+            var ann = Visitor("Ann");
+
+            service.AddCredentialToEntity(Guid.NewGuid(), "3cff021a");
+            Assert.False(engine.TransactionManager.IsTransactionActive);
+
+            Assert.Throws<FormatException>(() => service.AddCredentialToEntity(ann.Guid, "not hex"));
+            Assert.False(engine.TransactionManager.IsTransactionActive);
+            Assert.Empty(ann.Credentials);
+        }
+
+        [Fact]
         public void GeneratedCodesAreEightHexDigitsWithANonZeroLead()
         {
             var service = new CSNCredentialService(engine);

@@ -207,7 +207,7 @@ namespace Telvonex.QRManager.Options
 
     protected override void Load()
     {
-      var store = GetStore();
+      using var store = GetStore();
       if (store != null && store.FileExists(Filename))
       {
         // Fields are read in the order Save writes them: subject, template, CC, BCC,
@@ -236,7 +236,7 @@ namespace Telvonex.QRManager.Options
 
     protected override void Save()
     {
-      var store = GetStore();
+      using var store = GetStore();
       if (store != null)
       {
         // Refresh the static copy before either branch writes, so each save takes effect at once.

@@ -60,7 +60,7 @@ namespace Telvonex.QRManager.Options
         private void SetToolTips()
         {
             TextBoxMailTemplate.ToolTip = Properties.Resources.TooltipMailTemplate;
-            CCMail.ToolTip = Properties.Resources.TooltipMailTemplate;
+            CCMail.ToolTip = "Carbon Copy - Sends a copy of each mail to this address";
             BCCCheckBox.ToolTip = "Blind Carbon Copy - Hides the CCMail for the recipient";
             CheckedSendMailBox.ToolTip = "Sets \"Send e-mail when closed\" default value";
         }

@@ -108,7 +108,7 @@ namespace Telvonex.QRManager.Tasks
             counter += 0.1f;
             // Each tick adds 0.1, so with the two-second default the window closes once counter
             // passes 3, about three seconds after opening.
-            if (counter > fadeTime.Seconds + 1)
+            if (counter > fadeTime.TotalSeconds + 1)
             {
                 timer.Stop();
                 timer.Dispose();

@@ -67,22 +67,31 @@ namespace Telvonex.QRManager.Services.Credential
         public void AddCredentialToEntity(Guid cardholderGuid, string credential)
         {
             // Credential creation, badge assignment, partition insertion and linking are grouped
-            // in one transaction that is committed after the credential is linked.
+            // in one transaction that is committed after the credential is linked, and rolled
+            // back when the guid is no cardholder or a step throws.
             sdkEngine.TransactionManager.CreateTransaction();
-            if (sdkEngine.GetEntity(cardholderGuid) is Genetec.Sdk.Entities.Cardholder cardholder)
+            try
             {
-                // Create credential
-                var csnWiegandCredential = CreateCSNCredential(cardholder.FirstName, credential);
+                if (sdkEngine.GetEntity(cardholderGuid) is Genetec.Sdk.Entities.Cardholder cardholder)
+                {
+                    // Create credential
+                    var csnWiegandCredential = CreateCSNCredential(cardholder.FirstName, credential);
 
-                // Add custom badge, if available
-                GetCustomBadgeIfAvailable(csnWiegandCredential);
-                
-                // Insert credential in a custom partition
-                InsertCardholderInPartition(GetPartitionGuid(), cardholder);
+                    // Add custom badge, if available
+                    GetCustomBadgeIfAvailable(csnWiegandCredential);
+                    
+                    // Insert credential in a custom partition
+                    InsertCardholderInPartition(GetPartitionGuid(), cardholder);
 
-                // Link Credential with Cardholder object
-                cardholder.Credentials.Add(csnWiegandCredential);
-                sdkEngine.TransactionManager.CommitTransaction();
+                    // Link Credential with Cardholder object
+                    cardholder.Credentials.Add(csnWiegandCredential);
+                    sdkEngine.TransactionManager.CommitTransaction();
+                }
+            }
+            finally
+            {
+                if (sdkEngine.TransactionManager.IsTransactionActive)
+                    sdkEngine.TransactionManager.RollbackTransaction();
             }
         }
 
@@ -92,7 +101,7 @@ namespace Telvonex.QRManager.Services.Credential
         /// <returns></returns>
         public string GenerateRandomNumberCsn()
         {
-            var randomNumber = new RNGCryptoServiceProvider();
+            using var randomNumber = new RNGCryptoServiceProvider();
 
             // NB: Standard 32 bit Wiegand we need a 4 byte array, with 40 bit we need a 5 byte array
             byte[] tempstore;

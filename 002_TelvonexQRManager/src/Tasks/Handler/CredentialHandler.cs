@@ -65,12 +65,13 @@ namespace Telvonex.QRManager.Tasks.Handler
 
         private BitmapImage GenerateQRImage(string qrCodeData)
         {
-            QRCodeGenerator qrGenerator = new QRCodeGenerator();
+            using QRCodeGenerator qrGenerator = new QRCodeGenerator();
             // Error correction level Q. The graphic below uses 20 pixels per module.
-            QRCodeData qrCodeDataGenerated = qrGenerator.CreateQrCode(qrCodeData, QRCodeGenerator.ECCLevel.Q);
-            var qrCode = new QRCode(qrCodeDataGenerated);
+            using QRCodeData qrCodeDataGenerated = qrGenerator.CreateQrCode(qrCodeData, QRCodeGenerator.ECCLevel.Q);
+            using var qrCode = new QRCode(qrCodeDataGenerated);
+            using var graphic = qrCode.GetGraphic(20);
             
-            return BitmapConvertor.GetConvertedBitmap(qrCode.GetGraphic(20));
+            return BitmapConvertor.GetConvertedBitmap(graphic);
         }
 
         private string GetIfQrCode(IEngine engine, Guid credential)

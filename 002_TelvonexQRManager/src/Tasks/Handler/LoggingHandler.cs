@@ -63,10 +63,11 @@ namespace Telvonex.QRManager.Tasks.Handler
     private string GetCpuIdentification()
     {
       string cpuInfo = string.Empty;
-      var managementClass = new ManagementClass("win32_processor");
-      foreach (var o in managementClass.GetInstances())
+      using var managementClass = new ManagementClass("win32_processor");
+      using var instances = managementClass.GetInstances();
+      foreach (var o in instances)
       {
-        var managementObject = (ManagementObject)o;
+        using var managementObject = (ManagementObject)o;
         if (cpuInfo == string.Empty)
         {
           cpuInfo = managementObject.Properties["processorID"].Value.ToString();

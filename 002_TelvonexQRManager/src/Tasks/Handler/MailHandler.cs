@@ -22,15 +22,14 @@ namespace Telvonex.QRManager.Tasks.Handler
                 template = TelvonexOptionsExtension.GetMailTemplate();
             }
             // Both capitalisations of each placeholder are replaced, e.g. "[firstName]" and
-            // "[firstname]".
-            template = Regex.Replace(template, @"\[firstName\]", visitorCardholderData.FirstName);
-            template = Regex.Replace(template, @"\[lastName\]", visitorCardholderData.LastName);
-            template = Regex.Replace(template, @"\[firstname\]", visitorCardholderData.FirstName);
-            template = Regex.Replace(template, @"\[lastname\]", visitorCardholderData.LastName);
-            // This fills [expirationDate] in the template and returns the whole template, so the
-            // result replaces the template rather than being appended.
-            template = GetAccessStatus(visitorCardholderData);
-            return template;
+            // "[firstname]". The message is filled in a copy, so the shared template keeps its
+            // placeholders for the next visitor.
+            var message = Regex.Replace(template, @"\[firstName\]", visitorCardholderData.FirstName);
+            message = Regex.Replace(message, @"\[lastName\]", visitorCardholderData.LastName);
+            message = Regex.Replace(message, @"\[firstname\]", visitorCardholderData.FirstName);
+            message = Regex.Replace(message, @"\[lastname\]", visitorCardholderData.LastName);
+            // This fills [expirationDate] in the message and returns the whole message.
+            return GetAccessStatus(message, visitorCardholderData);
         }
 
         internal static void SetNewTemplate(string newTemplate)
@@ -40,11 +39,11 @@ namespace Telvonex.QRManager.Tasks.Handler
             template = newTemplate;
         }
 
-        private static string GetAccessStatus(VisitorCardholderData visitorCardholderData)
+        private static string GetAccessStatus(string message, VisitorCardholderData visitorCardholderData)
         {
             // With no access status the placeholder is removed, leaving an empty string where the
             // date would be.
-            return (object)visitorCardholderData.AccessStatus == null ? Regex.Replace(template, @"\[expirationDate\]", string.Empty) : Regex.Replace(template, @"\[expirationDate\]", GetExpirationData(visitorCardholderData.AccessStatus));
+            return (object)visitorCardholderData.AccessStatus == null ? Regex.Replace(message, @"\[expirationDate\]", string.Empty) : Regex.Replace(message, @"\[expirationDate\]", GetExpirationData(visitorCardholderData.AccessStatus));
         }
 
         private static string GetExpirationData(CardholderAccessStatus accessStatus)
