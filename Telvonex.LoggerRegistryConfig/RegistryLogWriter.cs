@@ -166,7 +166,7 @@ namespace Telvonex.LoggerRegistryConfig
                         (int)key.GetValue("NbrFiles", 10),
                         (int)key.GetValue("DBGFile", 0),
                         (int)key.GetValue("DBGView", 0),
-                        ((int)key.GetValue("ExclusiveFileLock", 0)) == 1 ? true : false);
+                        (int)key.GetValue("ExclusiveFileLock", 0) == 1);
             }
         }
 

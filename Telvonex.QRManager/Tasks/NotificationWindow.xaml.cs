@@ -58,11 +58,11 @@ namespace Telvonex.QRManager.Tasks
             double blockWidth;
             Width = blockWidth = MeasureString(textToSet).Width + 75;
 
-            if (useMultipleLines == true)
+            if (useMultipleLines)
             {
                 // Example: a 425-wide measurement gives blockWidth 500, so multiplyValue is 2,
                 // making the window 80 high and 250 wide.
-                int multiplyValue = (int)blockWidth / (int)200;
+                int multiplyValue = (int)blockWidth / 200;
                 // Short text gives 0 here; clamping to 1 leaves the size unchanged and keeps the
                 // division below from dividing by zero.
                 if (multiplyValue < 1)

@@ -107,7 +107,7 @@ namespace Telvonex.QRManager.Services.CardHolder
         private EmailAttachment CreateEmailAttachment(BitmapImage image)
         {
             byte[] pngBitmapData;
-            var bitmapEncoder = new System.Windows.Media.Imaging.PngBitmapEncoder();
+            var bitmapEncoder = new PngBitmapEncoder();
             bitmapEncoder.Frames.Add(BitmapFrame.Create(image));
             using (var bitmapStream = new MemoryStream())
             {
@@ -139,14 +139,13 @@ namespace Telvonex.QRManager.Services.CardHolder
 
         private Genetec.Sdk.Entities.Utilities.Email CreateEmail(string subject, string message, List<EmailAttachment> attachments, List<Guid> recipients)
         {
-            var email = new Genetec.Sdk.Entities.Utilities.Email
+            return new Genetec.Sdk.Entities.Utilities.Email
             {
                 Subject = subject,
                 Message = message,
                 Attachments = attachments,
                 Recipients = recipients
             };
-            return email;
         }
 
         private void AddCCMailToRecipients(Genetec.Sdk.Entities.Cardholder cardholder, List<Guid> recipients)

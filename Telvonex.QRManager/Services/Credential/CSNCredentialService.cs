@@ -115,12 +115,12 @@ namespace Telvonex.QRManager.Services.Credential
                 // and 5 bytes give 10 hex digits (40 bit).
                 if (FortyBitCredentialExists())
                 {
-                    Telvonex.LoggerRegistryConfig.Log.Debug("Use 40 bit credential");
+                    Log.Debug("Use 40 bit credential");
                     tempstore = new byte[5];
                 }
                 else
                 {
-                    Telvonex.LoggerRegistryConfig.Log.Debug("Use standard 32 bit credential");
+                    Log.Debug("Use standard 32 bit credential");
                     tempstore = new byte[4];
                 }
                 randomNumber.GetBytes(tempstore);
@@ -133,7 +133,7 @@ namespace Telvonex.QRManager.Services.Credential
                     result += Convert.ToString(tempstore[i - 1], 16).PadLeft(2, '0');
 
                 // retry on leading 0
-                if (result[0] == '0') Telvonex.LoggerRegistryConfig.Log.Debug("Starts with 0");
+                if (result[0] == '0') Log.Debug("Starts with 0");
 
             } while (result[0] == '0');
             return result;

@@ -36,7 +36,7 @@ namespace Telvonex.QRManager.Tasks.Handler
       catch (Exception ex)
       {
         // Log may not be usable at this point, so the failure goes to Trace instead.
-        Trace.WriteLine("Logging initialization failed: " + ex?.ToString());
+        Trace.WriteLine("Logging initialization failed: " + ex);
       }
 
       try

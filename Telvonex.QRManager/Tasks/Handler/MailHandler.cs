@@ -43,18 +43,18 @@ namespace Telvonex.QRManager.Tasks.Handler
         {
             // With no access status the placeholder is removed, leaving an empty string where the
             // date would be.
-            return (object)visitorCardholderData.AccessStatus == null ? Regex.Replace(message, @"\[expirationDate\]", string.Empty) : Regex.Replace(message, @"\[expirationDate\]", GetExpirationData(visitorCardholderData.AccessStatus));
+            return visitorCardholderData.AccessStatus == null ? Regex.Replace(message, @"\[expirationDate\]", string.Empty) : Regex.Replace(message, @"\[expirationDate\]", GetExpirationData(visitorCardholderData.AccessStatus));
         }
 
         private static string GetExpirationData(CardholderAccessStatus accessStatus)
         {
             // Expiration types not listed here produce an empty string.
-            return (((AccessStatus)accessStatus).ExpirationType) switch
+            return accessStatus.ExpirationType switch
             {
                 ExpirationType.NeverExpires => "Never",
-                ExpirationType.ExpiresOnAbsoluteDate => ((AccessStatus)accessStatus).ExpirationDate.ToString(),
-                ExpirationType.ExpiresAfterFirstUseWithin => "On first use after " + ((AccessStatus)accessStatus).ExpirationDuration + " days.",
-                ExpirationType.ExpiresWhenNotUsedWithin => "When not used after " + ((AccessStatus)accessStatus).ExpirationDuration + " days.",
+                ExpirationType.ExpiresOnAbsoluteDate => accessStatus.ExpirationDate.ToString(),
+                ExpirationType.ExpiresAfterFirstUseWithin => "On first use after " + accessStatus.ExpirationDuration + " days.",
+                ExpirationType.ExpiresWhenNotUsedWithin => "When not used after " + accessStatus.ExpirationDuration + " days.",
                 _ => string.Empty
             };
         }
