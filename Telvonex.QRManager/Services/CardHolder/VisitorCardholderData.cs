@@ -10,9 +10,9 @@ namespace Telvonex.QRManager.Services.CardHolder
     /// </summary>
     public class VisitorCardholderData
     {
-        public VisitorCardholderData(Guid credGuid, string firstName, string lastName, string emailAddress, CardholderAccessStatus accessStatus = null)
+        public VisitorCardholderData(Guid cardholderGuid, string firstName, string lastName, string emailAddress, CardholderAccessStatus accessStatus = null)
         {
-            Guid = credGuid;
+            Guid = cardholderGuid;
             FirstName = firstName;
             LastName = lastName;
             Email = emailAddress;

@@ -196,8 +196,8 @@ namespace Telvonex.QRManager.Services.Credential
         /// <summary>
         /// Sets Custom Badgetemplate, if Report Type called QR available
         /// </summary>
-        /// <param name="geneteCredential"></param>
-        private void GetCustomBadgeIfAvailable(Genetec.Sdk.Entities.Credential geneteCredential)
+        /// <param name="genetecCredential"></param>
+        private void GetCustomBadgeIfAvailable(Genetec.Sdk.Entities.Credential genetecCredential)
         { 
             // Applies the first badge template whose name contains "qr" in the order the query
             // returns. With no match the credential keeps its default badge.
@@ -216,7 +216,7 @@ namespace Telvonex.QRManager.Services.Credential
                     {
                         // Expects the entity guid in the first column of each result row.
                         var guid = (Guid)(((System.Data.DataRow) row).ItemArray)[0];
-                        geneteCredential.BadgeTemplate = guid;
+                        genetecCredential.BadgeTemplate = guid;
                         TrackerFactory.Instance.TrackEvent("User used custom QR badge");
                         return;
                     }
