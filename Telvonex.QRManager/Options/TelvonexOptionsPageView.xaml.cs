@@ -36,7 +36,7 @@ namespace Telvonex.QRManager.Options
             DataContext = page;
             InitializeComponent();
             SetToolTips();
-            TextBoxMailTemplate.PreviewMouseLeftButtonUp += TextBoxMailTemplate_MouseUp; ;
+            TextBoxMailTemplate.PreviewMouseLeftButtonUp += TextBoxMailTemplate_MouseUp;
         }
         #endregion
 

@@ -12,12 +12,12 @@ using System.Windows.Media.Imaging;
 
 namespace Telvonex.QRManager.Tasks.QRWindow
 {
+  /// <summary>
+  /// Per-window logic behind the QR window: credential, email preview, window width and the
+  /// closing notice.
+  /// </summary>
   internal partial class QRWindowManager
   {
-    /// <summary>
-    /// Per-window logic behind the QR window: credential, email preview, window width and the
-    /// closing notice.
-    /// </summary>
     private readonly Handler.CredentialHandler credentialHandler;
     private readonly ICardholderService cardholderService;
     private VisitorCardholderData visitorCardholderData;
